@@ -92,6 +92,22 @@ namespace mcePhone
 
         public WebLib()
         {
+            InstallDir = ReadRegValue("", "InstallDir", "") + "\\";
+
+            mobjSkype = new SkypeClass();
+            mobjSkypeConversion = mobjSkype.Convert;
+
+            _ISkypeEvents_Event skypeEvents = mobjSkype;
+            skypeEvents.CallStatus += OnCallStatusChanged;
+            skypeEvents.CallHistory += OnCallHistoryChanged;
+            skypeEvents.OnlineStatus += OnOnlineStatus;
+            skypeEvents.Error += OnError;
+            skypeEvents.AttachmentStatus += OnAPIStatusChanged;
+            skypeEvents.Mute += OnMuteChanged;
+            skypeEvents.VoicemailStatus += OnVoiceMailStatusChanged;
+            skypeEvents.SmsMessageStatusChanged += OnSmsMessageStatusChanged;
+            mobjSkype.Attach(5, true);
+
             SearchPamela();
         }
 
@@ -760,6 +776,7 @@ namespace mcePhone
 
 		public void ClearHistory(int type)
 		{
+			mobjSkype.ClearCallHistory("ALL", (TCallHistory)type);
 		}
 
 		public void ClearVoicemails()
@@ -769,6 +786,7 @@ namespace mcePhone
 
 		public void SetSkypeSilentMode(bool silentOn)
 		{
+			mobjSkype.SilentMode = silentOn;
 		}
 
 		/// <summary>

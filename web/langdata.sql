@@ -1,0 +1,1 @@
+CREATE TABLE resstrings (Language1 TEXT, Language2 TEXT);
