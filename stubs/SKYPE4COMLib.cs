@@ -67,7 +67,7 @@ namespace SKYPE4COMLib
         public Profile CurrentUserProfile { get; } = new Profile();
         public Client Client { get; } = new Client();
         public Conversion Convert { get; } = new ConversionClass();
-        public string Version { get; set; } = "";
+        public string Version { get; } = "";
         public bool SilentMode { get; set; }
 
         /// <summary>A new list on each read, as Skype hands out a new collection.</summary>

@@ -1,0 +1,97 @@
+using mcePhone.Utils;
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using Xunit;
+
+namespace mcePhone.Tests
+{
+    public class UpdateTests : WebLibTest
+    {
+        /// <summary>
+        /// Starts stubs/update_server.py on a free loopback port and points the update site's address at it
+        /// through its translation, as the page's settings do.
+        /// </summary>
+        private Process StartUpdateServer(string served)
+        {
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+
+            ProcessStartInfo start = new ProcessStartInfo("python3", Path.Combine(TestFiles, "update_server.py") + " " + port + " " + served);
+            start.UseShellExecute = false;
+            start.RedirectStandardOutput = true;
+            start.RedirectStandardError = true;
+            Process server = Process.Start(start);
+            Assert.Equal("listening", server.StandardOutput.ReadLine());
+
+            Sqlite("INSERT INTO resstrings VALUES ('http://127.0.0.1:" + port + "', 'http://www.galvira.com')");
+            Setting("Language", "1");
+            return server;
+        }
+
+        [Fact]
+        public void CheckUpdateWritesWhatTheServerReturns()
+        {
+            Setting("InstalledVersion", "1.2");
+            List<string> status = new List<string>();
+            WebLib lib = new WebLib();
+            lib.evtOnStatusMessage += status.Add;
+
+            using (Process server = StartUpdateServer("mcephone=1.10"))
+            {
+                try
+                {
+                    Assert.True(lib.CheckUpdate(true));
+                }
+                finally
+                {
+                    server.Kill();
+                }
+            }
+            Assert.Equal("1.10", lib.ReadRegValue("", "NewestVersion", ""));
+            Assert.Equal("1", lib.ReadRegValue("", "UpdateAvailable", ""));
+            Assert.Equal(ToolsLib.PackDate(DateTime.Now), lib.ReadRegValue("", "LastUpdateCheck", ""));
+            Assert.Equal(new[] { "Checking for updates..." }, status);
+        }
+
+        [Fact]
+        public void CheckUpdateOfAProgramNotServedFails()
+        {
+            WebLib lib = new WebLib();
+
+            using (Process server = StartUpdateServer("otherprog=1.0"))
+            {
+                try
+                {
+                    Assert.False(lib.CheckUpdate(false));
+                }
+                finally
+                {
+                    server.Kill();
+                }
+            }
+            Assert.Contains("mcephone", lib.LastError);
+            Assert.Equal("", lib.ReadRegValue("", "NewestVersion", ""));
+        }
+
+        [Fact]
+        public void RecentCheckAsksNothing()
+        {
+            // a closed loopback port: any request would fail
+            Sqlite("INSERT INTO resstrings VALUES ('http://127.0.0.1:1', 'http://www.galvira.com')");
+            Setting("Language", "1");
+            Setting("LastUpdateCheck", ToolsLib.PackDate(DateTime.Now.AddDays(-13)));
+            List<string> status = new List<string>();
+            WebLib lib = new WebLib();
+            lib.evtOnStatusMessage += status.Add;
+
+            Assert.True(lib.CheckUpdate(false));
+            Assert.Empty(status);
+        }
+    }
+}
