@@ -72,8 +72,6 @@ namespace mcePhone.Tests
             Setting("Username", "registered");
             PamelaClass.TrialDays = 5;
             WebLib lib = new WebLib();
-            User me = ((SkypeClass)lib.SkypeObject).CurrentUser;
-            me.Handle = "anna.handle";
 
             Assert.Equal("", lib.Branded);
             Assert.Equal("registered", lib.Username);
@@ -81,7 +79,7 @@ namespace mcePhone.Tests
 
             InstallPamela();
             lib = new WebLib();
-            me = ((SkypeClass)lib.SkypeObject).CurrentUser;
+            User me = ((SkypeClass)lib.SkypeObject).CurrentUser;
             me.Handle = "anna.handle";
             Assert.Equal("Pamela", lib.Branded);
             Assert.Equal("anna.handle", lib.Username);

@@ -12,26 +12,34 @@ namespace mcePhone.Tests
     public class UpdateTests : WebLibTest
     {
         /// <summary>
-        /// Starts stubs/update_server.py on a free loopback port and points the update site's address at it
-        /// through its translation, as the page's settings do.
+        /// Runs CheckUpdate against stubs/update_server.py, started on a free loopback port for the programs
+        /// it serves, with the update site's address translated to it, as the page's settings do.
         /// </summary>
-        private Process StartUpdateServer(string served)
+        private bool CheckUpdateAgainstServer(WebLib lib, bool bIgnoreLastCheckDate, string served)
         {
             TcpListener free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
             int port = ((IPEndPoint)free.LocalEndpoint).Port;
             free.Stop();
+            Sqlite("INSERT INTO resstrings VALUES ('http://127.0.0.1:" + port + "', 'http://www.galvira.com')");
+            Setting("Language", "1");
 
             ProcessStartInfo start = new ProcessStartInfo("python3", Path.Combine(TestFiles, "update_server.py") + " " + port + " " + served);
             start.UseShellExecute = false;
             start.RedirectStandardOutput = true;
             start.RedirectStandardError = true;
-            Process server = Process.Start(start);
-            Assert.Equal("listening", server.StandardOutput.ReadLine());
-
-            Sqlite("INSERT INTO resstrings VALUES ('http://127.0.0.1:" + port + "', 'http://www.galvira.com')");
-            Setting("Language", "1");
-            return server;
+            using (Process server = Process.Start(start))
+            {
+                try
+                {
+                    Assert.Equal("listening", server.StandardOutput.ReadLine());
+                    return lib.CheckUpdate(bIgnoreLastCheckDate);
+                }
+                finally
+                {
+                    server.Kill();
+                }
+            }
         }
 
         [Fact]
@@ -42,17 +50,7 @@ namespace mcePhone.Tests
             WebLib lib = new WebLib();
             lib.evtOnStatusMessage += status.Add;
 
-            using (Process server = StartUpdateServer("mcephone=1.10"))
-            {
-                try
-                {
-                    Assert.True(lib.CheckUpdate(true));
-                }
-                finally
-                {
-                    server.Kill();
-                }
-            }
+            Assert.True(CheckUpdateAgainstServer(lib, true, "mcephone=1.10"));
             Assert.Equal("1.10", lib.ReadRegValue("", "NewestVersion", ""));
             Assert.Equal("1", lib.ReadRegValue("", "UpdateAvailable", ""));
             Assert.Equal(ToolsLib.PackDate(DateTime.Now), lib.ReadRegValue("", "LastUpdateCheck", ""));
@@ -64,17 +62,7 @@ namespace mcePhone.Tests
         {
             WebLib lib = new WebLib();
 
-            using (Process server = StartUpdateServer("otherprog=1.0"))
-            {
-                try
-                {
-                    Assert.False(lib.CheckUpdate(false));
-                }
-                finally
-                {
-                    server.Kill();
-                }
-            }
+            Assert.False(CheckUpdateAgainstServer(lib, false, "otherprog=1.0"));
             Assert.Contains("mcephone", lib.LastError);
             Assert.Equal("", lib.ReadRegValue("", "NewestVersion", ""));
         }
