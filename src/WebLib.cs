@@ -86,6 +86,7 @@ namespace mcePhone
         private SkypeClass mobjSkype = null;
 
         public string LastError;
+        private static readonly string[] sLocalSettings = { "InstallDir", "InstalledVersion", "Language", "Debug" };
         private string InstallDir;
         private string _pamExecutable = "";
         private bool _hookRunning = false;
@@ -625,6 +626,7 @@ namespace mcePhone
 
 				// save image
 				bmp.Save(sFilename, System.Drawing.Imaging.ImageFormat.Jpeg);
+				bmp.Dispose();
 
 				// close skype info window
 				while (grabber.UserWindowOpen)
@@ -799,7 +801,7 @@ namespace mcePhone
 			bool bReturnValue = true;
 			string sUrl;
 			HttpWebRequest httpWReq;
-			WebResponse httpWResp;
+			WebResponse httpWResp = null;
 			Stream oStreamResponse;
 			XmlTextReader xmlReader;
 			string sCurrentName;
@@ -840,6 +842,9 @@ namespace mcePhone
 									sCurrentName = xmlReader.ReadString();
 									break;
 								case "Val":
+									// the update server may not change where the library is installed, its version or its language
+									if (Array.Exists(sLocalSettings, s => string.Compare(s, sCurrentName, true) == 0))
+										break;
 									WriteRegValue("", sCurrentName, xmlReader.ReadString());
 									break;
 								case "ShowMsgBox":
@@ -853,6 +858,14 @@ namespace mcePhone
 				catch (XmlException xmlEx)
 				{
 					LogMessage(xmlEx.Message);
+				}
+				catch (WebException webEx)
+				{
+					LogMessage(webEx.Message);
+				}
+				finally
+				{
+					if (httpWResp != null) httpWResp.Close();
 				}
 
 				// record the last check date.

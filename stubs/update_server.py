@@ -1,14 +1,15 @@
 #!/usr/bin/env python3
 """Stand-in for the update server that CheckUpdate asks (getactversion.php4). Listens on 127.0.0.1 only.
-Usage: update_server.py PORT PROG=NEWEST_VERSION ...
-For a program it serves it answers RegVal pairs: NewestVersion, and UpdateAvailable (1 where V is older).
+Usage: update_server.py PORT PROG=NEWEST_VERSION ... [NAME:VALUE ...]
+For a program it serves it answers RegVal pairs: NewestVersion, UpdateAvailable (1 where V is older), and each NAME:VALUE.
 For any other program it answers a ShowMsgBox text. Prints "listening" once it accepts requests."""
 import sys
 from http.server import BaseHTTPRequestHandler, HTTPServer
 from urllib.parse import parse_qs, urlparse
 from xml.sax.saxutils import escape
 
-SERVED = dict(arg.split("=", 1) for arg in sys.argv[2:])
+SERVED = dict(arg.split("=", 1) for arg in sys.argv[2:] if "=" in arg)
+OTHERS = dict(arg.split(":", 1) for arg in sys.argv[2:] if "=" not in arg)
 
 
 def version(text):
@@ -26,7 +27,7 @@ class Handler(BaseHTTPRequestHandler):
         if prog in SERVED:
             newest = SERVED[prog]
             older = version(query.get("V", [""])[0]) < version(newest)
-            values = {"NewestVersion": newest, "UpdateAvailable": "1" if older else "0"}
+            values = dict(OTHERS, NewestVersion=newest, UpdateAvailable="1" if older else "0")
             body = "".join("<RegVal><Name>%s</Name><Val>%s</Val></RegVal>" % (name, escape(val)) for name, val in values.items())
         else:
             body = "<ShowMsgBox>%s</ShowMsgBox>" % escape("No updates are served for " + prog + ".")

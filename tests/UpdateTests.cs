@@ -50,8 +50,9 @@ namespace mcePhone.Tests
             WebLib lib = new WebLib();
             lib.evtOnStatusMessage += status.Add;
 
-            Assert.True(CheckUpdateAgainstServer(lib, true, "mcephone=1.10"));
+            Assert.True(CheckUpdateAgainstServer(lib, true, "mcephone=1.10 InstallDir:elsewhere"));
             Assert.Equal("1.10", lib.ReadRegValue("", "NewestVersion", ""));
+            Assert.Equal(InstallDir, lib.ReadRegValue("", "InstallDir", ""));
             Assert.Equal("1", lib.ReadRegValue("", "UpdateAvailable", ""));
             Assert.Equal(ToolsLib.PackDate(DateTime.Now), lib.ReadRegValue("", "LastUpdateCheck", ""));
             Assert.Equal(new[] { "Checking for updates..." }, status);
@@ -68,7 +69,7 @@ namespace mcePhone.Tests
         }
 
         [Fact]
-        public void RecentCheckAsksNothing()
+        public void RecentCheckAsksNothingAndAnUnreachableServerIsNoError()
         {
             // a closed loopback port: any request would fail
             Sqlite("INSERT INTO resstrings VALUES ('http://127.0.0.1:1', 'http://www.galvira.com')");
@@ -80,6 +81,9 @@ namespace mcePhone.Tests
 
             Assert.True(lib.CheckUpdate(false));
             Assert.Empty(status);
+
+            Assert.True(lib.CheckUpdate(true));
+            Assert.Equal(ToolsLib.PackDate(DateTime.Now), lib.ReadRegValue("", "LastUpdateCheck", ""));
         }
     }
 }
