@@ -763,14 +763,14 @@ namespace mcePhone
 
 		public void ClearSmsList()
 		{
-			string SQLFormat = "DELETE SMS {0}";
+			string commandFormat = "DELETE SMS {0}";
 			Command command = new CommandClass();
 			command.Blocking = true;
 			command.Timeout = 1000;
 
 			foreach (SmsMessage sms in this.mobjSkype.Smss)
 			{
-				command.Command = string.Format(SQLFormat, sms.Id);
+				command.Command = string.Format(commandFormat, sms.Id);
 				command.Expected = command.Command;
 				mobjSkype.SendCommand(command);
 			}
@@ -981,7 +981,7 @@ namespace mcePhone
         public string getPamPath(string sRegKey)
         {
             DirectoryInfo di = new DirectoryInfo(getPamSetting("m_callRecordFolder") + "..\\");
-            string Path = di.ToString();
+            string parentPath = di.ToString();
             string pamPath = "";
 
             switch (sRegKey)
@@ -990,13 +990,13 @@ namespace mcePhone
                     pamPath = getPamSetting("m_callRecordFolder");
                     break;
                 case "pamcastCall":
-                    pamPath = Path + "Pamcast\\";
+                    pamPath = parentPath + "Pamcast\\";
                     break;
                 case "blogCall":
-                    pamPath = Path + "Blog\\";
+                    pamPath = parentPath + "Blog\\";
                     break;
                 case "customRecords":
-                    pamPath = Path + "CustomRecord\\";
+                    pamPath = parentPath + "CustomRecord\\";
                     break;
                 default:
                     pamPath = getPamSetting("m_voiceMessagePath");
