@@ -8,7 +8,7 @@ namespace mcePhoneExample
 {
     /// <summary>
     /// Does the media-center page's part: writes what the installer would have written, creates WebLib,
-    /// prints its events and calls a few of its jobs. Skype's side is played on the Skype stand-in.
+    /// prints its events and calls a few of its methods. Skype's side is played on the Skype stand-in.
     /// </summary>
     class Program
     {

@@ -76,7 +76,7 @@ namespace mcePhone.Tests
         }
 
         [Fact]
-        public void ClearingJobs()
+        public void ClearingSmsVoicemailsAndCallHistory()
         {
             List<string> errors = new List<string>();
             lib.evtonError += errors.Add;
