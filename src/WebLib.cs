@@ -298,8 +298,7 @@ namespace mcePhone
 		/// <returns>The data we need to retrieve.</returns>
 		public string ReadRegValue(string sSection, string sName, string sDefault)
 		{
-			string sReturnValue = RegistryUtil.ReadFromRegistry(Registry.LocalMachine, "SOFTWARE\\Galvira\\mcePhone" + (sSection == "" ? "" : "\\" + sSection), sName, sDefault);
-			return sReturnValue;
+			return RegistryUtil.ReadFromRegistry(Registry.LocalMachine, "SOFTWARE\\Galvira\\mcePhone" + (sSection == "" ? "" : "\\" + sSection), sName, sDefault);
 		}
 
 		/// <summary>
