@@ -841,7 +841,7 @@ namespace mcePhone
 									sCurrentName = xmlReader.ReadString();
 									break;
 								case "Val":
-									// the update server may not change where the library is installed, its version or its language
+									// the update server may not change where the library is installed, its version, its language or its debug switch
 									if (Array.Exists(sLocalSettings, s => string.Compare(s, sCurrentName, true) == 0))
 										break;
 									WriteRegValue("", sCurrentName, xmlReader.ReadString());
